@@ -1,0 +1,12 @@
+namespace MileVio.ADStaticData
+{
+    /// <summary>
+    /// Result of a history request.
+    /// </summary>
+    public enum GetHistoryState
+    {
+        Success,
+        TimeOut,
+        Error
+    }
+}
