@@ -107,12 +107,12 @@ sealed internal partial class AlfaDirectGateway
         //{ Properties
         /// <summary>
         /// Full Symbol name (including MarketCode) as a string:
-        /// "MarketCode:SymbolCode".
+        /// "MarketCode|SymbolCode".
         /// </summary>
         public String FullSymbolMarketName
         {
-            // Example: market "MICEX" and symbol "GAZP" give "MICEX:GAZP".
-            get { return String.Format("{0}:{1}", _marketCode, _symbolCode); }
+            // Example: market "MICEX" and symbol "GAZP" give "MICEX|GAZP".
+            get { return String.Format("{0}|{1}", _marketCode, _symbolCode); }
         }
         /// <summary>
         /// Full Symbol name as a string:

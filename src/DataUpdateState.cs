@@ -14,4 +14,14 @@ internal sealed class DataUpdateState
     private IDataUpdateMessage _updateMessage;
 
     public DataUpdateState() { }
+
+    public void SetState(ManualResetEvent doneEvent) { _event = doneEvent; }
+    public void SetState(String symbol) { _symbol = symbol; }
+    public void SetState(BarDataScale scale) { _scale = scale; }
+    public void SetState(IDataUpdateMessage updateMessage) { _updateMessage = updateMessage; }
+
+    public ManualResetEvent GetState() { return _event; }
+    public String GetSymbol() { return _symbol; }
+    public BarDataScale GetScale() { return _scale; }
+    public IDataUpdateMessage GetUpdateMessage() { return _updateMessage; }
 }

@@ -18,6 +18,15 @@ sealed internal partial class DelimitedList
     { items = list; }
 
     /// <summary>
+    /// Fills the list from a separated string, the reverse of ToString; empty pieces, such as the
+    /// one after a trailing separator, are no items.
+    /// </summary>
+    public void ImportString(string separatedString)
+    {
+        items.AddRange(separatedString.Split(new char[] { separator }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    /// <summary>
     /// Sorting changes the order of items in place, so the list keeps the sorted order after this
     /// call.
     /// </summary>

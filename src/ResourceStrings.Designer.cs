@@ -17,4 +17,11 @@ internal sealed class ResourceStrings {
     [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
     internal ResourceStrings() {
     }
+    
+    /// <summary>
+    ///   The provider's glyph: a blank 16x16 placeholder, since the resources are not shipped.
+    /// </summary>
+    internal static global::System.Drawing.Bitmap GetGlyph() {
+        return new global::System.Drawing.Bitmap(16, 16);
+    }
 }

@@ -8,7 +8,6 @@ using System.Threading;
 using log4net;
 
 using WealthLab.DataProviders.MarketManagerService;
-using WealthLab.Extensions.Attribute;
 
 namespace MileVio.ADStaticData
 {

@@ -66,7 +66,7 @@ namespace MileVio.ADStaticData
             barScales.Add(ADStaticDataNames.TextDailyBarScale);
             barScales.Add(ADStaticDataNames.TextWeeklyBarScale);
             barScales.Add(ADStaticDataNames.TextMonthlyBarScale);
-            barScales.Add(ADStaticDataNames.TextQuarterlyBarScale);
+            barScales.Add(ADStaticDataNames.TextYearlyBarScale);
 
             // Minute intervals offered when the minute scale is chosen; the selected value becomes
             // the BarDataScale interval.
