@@ -1,0 +1,20 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace ADStaticData.Tests
+{
+    /// <summary>Reaches the controls and handlers that a user reaches on a page.</summary>
+    static class Wizard
+    {
+        public static T Control<T>(UserControl page, string name)
+        {
+            return (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+        }
+
+        public static void Click(UserControl page, string handler)
+        {
+            page.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+        }
+    }
+}
