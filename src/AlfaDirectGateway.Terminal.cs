@@ -102,16 +102,24 @@ sealed internal partial class AlfaDirectGateway
     {
         lock (_settingsLock)
         {
-            XElement setting = _settings.Root.Elements(type.Name).FirstOrDefault(e => (string)e.Attribute("name") == name);
+            XElement setting = Find(type, name);
             return setting == null ? null : (string)setting.Attribute("value");
         }
+    }
+
+    /// <summary>
+    /// The setting of that type and name, or null; callers hold _settingsLock.
+    /// </summary>
+    XElement Find(Type type, string name)
+    {
+        return _settings.Root.Elements(type.Name).FirstOrDefault(e => (string)e.Attribute("name") == name);
     }
 
     void PutSetting(Type type, string name, string value)
     {
         lock (_settingsLock)
         {
-            XElement setting = _settings.Root.Elements(type.Name).FirstOrDefault(e => (string)e.Attribute("name") == name);
+            XElement setting = Find(type, name);
             if (setting == null)
                 _settings.Root.Add(setting = new XElement(type.Name, new XAttribute("name", name)));
             setting.SetAttributeValue("value", value);

@@ -31,10 +31,8 @@ namespace ADStaticData.Tests
         {
             var provider = Host.Start(false);
             var page = (WizardPage)provider.WizardFirstPage();
-            using (Form form = new Form())
+            using (Wizard.Show(page))
             {
-                form.Controls.Add(page);
-                form.Show();
                 ListBox search = Wizard.Control<ListBox>(page, "SearchSymbolsList");
                 search.ClearSelected();
                 search.SetSelected(1, true);

@@ -20,10 +20,8 @@ namespace ADStaticData.Tests
         {
             var provider = Host.Start(false);
             var page = (WizardPage)provider.WizardFirstPage();
-            using (Form form = new Form())
+            using (Wizard.Show(page))
             {
-                form.Controls.Add(page);
-                form.Show();
                 ListBox search = Wizard.Control<ListBox>(page, "SearchSymbolsList");
                 ListBox selected = Wizard.Control<ListBox>(page, "AllSymbolsList");
                 Assert.Equal(new[] { "FXRL (FinEx Russia)", "GAZP (Gazprom)", "SBER (Sberbank)" }, Shown(search));

@@ -12,6 +12,15 @@ namespace ADStaticData.Tests
             return (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
         }
 
+        /// <summary>Shows the page in a window, which gives its lists their bindings.</summary>
+        public static Form Show(UserControl page)
+        {
+            Form form = new Form();
+            form.Controls.Add(page);
+            form.Show();
+            return form;
+        }
+
         public static void Click(UserControl page, string handler)
         {
             page.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
