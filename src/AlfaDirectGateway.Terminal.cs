@@ -187,11 +187,8 @@ sealed internal partial class AlfaDirectGateway
             }
             if (text == null)
                 return bars;
-            foreach (string line in text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string[] f = line.Split(';');
+            foreach (string[] f in Rows(text))
                 bars.Add(DateTime.Parse(f[0], CultureInfo.InvariantCulture), Number(f[1]), Number(f[2]), Number(f[3]), Number(f[4]), Number(f[5]));
-            }
             if (!includePartialBar && bars.Count > 0 && bars.Date[bars.Count - 1] > DateTime.Now)
                 bars.Delete(bars.Count - 1);
             result.GetHistoryState = GetHistoryState.Success;
@@ -239,7 +236,15 @@ sealed internal partial class AlfaDirectGateway
                     logger.Warn(provider.LastResultMsg);
             }
         }
-        return (text ?? String.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(';'));
+        return Rows(text ?? String.Empty);
+    }
+
+    /// <summary>
+    /// The lines of a text the terminal gave, each split into its fields.
+    /// </summary>
+    static IEnumerable<string[]> Rows(string text)
+    {
+        return text.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(line => line.Split(';'));
     }
 
     static double Number(string text)
