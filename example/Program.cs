@@ -29,7 +29,7 @@ class Program : IDataUpdateMessage, IUpdateRequestCompleted
         {
             case "wizard":
                 UserControl page = provider.WizardFirstPage();
-                Form form = new Form { Text = provider.SuggestedDataSourceName, Width = 600, Height = 460 };
+                Form form = new Form { Text = provider.SuggestedDataSourceName, Width = 680, Height = 500 };
                 Button next = new Button { Text = "Next", Dock = DockStyle.Bottom };
                 next.Click += delegate
                 {
@@ -77,7 +77,7 @@ class Program : IDataUpdateMessage, IUpdateRequestCompleted
                 Console.WriteLine("{0}; {1}; open {2:T}; close {3:T}", market.Name, market.TimeZoneName, market.OpenTimeNative, market.CloseTimeNative);
                 break;
             case "settings":
-                Form panel = new Form { Text = provider.FriendlyName, Width = 720, Height = 200 };
+                Form panel = new Form { Text = provider.FriendlyName, AutoSize = true };
                 panel.Controls.Add(provider.ExtendedBehaviors[0]);
                 Application.Run(panel);
                 break;

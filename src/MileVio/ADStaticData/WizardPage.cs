@@ -243,7 +243,7 @@ namespace MileVio.ADStaticData
             this.AddAllSymbolsButton.Size = new System.Drawing.Size(49, 37);
             this.AddAllSymbolsButton.TabIndex = 6;
             this.AddAllSymbolsButton.Text = "<<";
-            this.AddAllSymbolsButton.Click += new System.EventHandler(this.RemoveSelectSymbols_Click);
+            this.AddAllSymbolsButton.Click += new System.EventHandler(this.RemoveAllSymbols_Click);
             // 
             // AddSelectedSymbolsButton
             // 
@@ -252,7 +252,7 @@ namespace MileVio.ADStaticData
             this.AddSelectedSymbolsButton.Size = new System.Drawing.Size(49, 37);
             this.AddSelectedSymbolsButton.TabIndex = 7;
             this.AddSelectedSymbolsButton.Text = "<";
-            this.AddSelectedSymbolsButton.Click += new System.EventHandler(this.RemoveAllSymbols_Click);
+            this.AddSelectedSymbolsButton.Click += new System.EventHandler(this.RemoveSelectSymbols_Click);
             // 
             // AddMarketSymbolsButton
             // 
@@ -331,10 +331,9 @@ namespace MileVio.ADStaticData
         #endregion
 
         /// <summary>
-        /// Moves the highlighted symbols from the search list into the selection, even though the
-        /// button shows "&lt;&lt;".
+        /// Moves the highlighted symbols from the search list into the selection.
         /// </summary>
-        private void RemoveSelectSymbols_Click(object sender, EventArgs e)
+        private void AddSelectMarketButton_Click(object sender, EventArgs e)
         {
             foreach (object item in SearchSymbolsList.SelectedItems)
             {
@@ -352,7 +351,7 @@ namespace MileVio.ADStaticData
         /// <summary>
         /// Moves every symbol of the current search into the selection, whatever is highlighted.
         /// </summary>
-        private void RemoveAllSymbols_Click(object sender, EventArgs e)
+        private void AddSearchSymbolsButton_Click(object sender, EventArgs e)
         {
             selectedSymbols.AddRange(searchSymbols);
 
@@ -367,7 +366,7 @@ namespace MileVio.ADStaticData
         /// Takes the highlighted symbols out of the selection; only those from the market now shown
         /// go back to the search list, the rest simply leave the selection.
         /// </summary>
-        private void AddSelectMarketButton_Click(object sender, EventArgs e)
+        private void RemoveSelectSymbols_Click(object sender, EventArgs e)
         {
             foreach (object item in AllSymbolsList.SelectedItems)
             {
@@ -402,7 +401,7 @@ namespace MileVio.ADStaticData
         /// Empties the whole selection; only symbols of the market now shown reappear in the search
         /// list.
         /// </summary>
-        private void AddSearchSymbolsButton_Click(object sender, EventArgs e)
+        private void RemoveAllSymbols_Click(object sender, EventArgs e)
         {
             foreach (ISymbolName symbol in selectedSymbols)
             {
