@@ -157,6 +157,13 @@ namespace ADStaticData.Tests
             var reopened = (ADDataProviderSettings)provider.ExtendedBehaviors.Single();
             Assert.Equal(new DateTime(2001, 2, 3), Wizard.Control<DateTimePicker>(reopened, "startDatePicker").Value.Date);
             Assert.Equal(8d, AlfaDirectGateway.GetInstance().GetDoubleSetting("", 0d));
+
+            // A box that holds no number, such as a lone minus sign, saves nothing.
+            Wizard.Control<DateTimePicker>(reopened, "startDatePicker").Value = new DateTime(2005, 6, 7);
+            Wizard.Control<TextBox>(reopened, "firstValueTextBox").Text = "-";
+            Wizard.Click(reopened, "saveHistoryButton_Click");
+            Assert.Equal(new DateTime(2001, 2, 3), DateTime.Parse(AlfaDirectGateway.GetInstance().GetStringSetting("", "")).Date);
+            Assert.Equal(8d, AlfaDirectGateway.GetInstance().GetDoubleSetting("", 0d));
         }
     }
 }

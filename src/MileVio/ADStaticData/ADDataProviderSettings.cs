@@ -244,11 +244,14 @@ namespace MileVio.ADStaticData
 
         private void saveHistoryButton_Click(object sender, EventArgs e)
         {
+            // An empty box or input like "-" or "1-2", which the key filter still lets through, is
+            // not a number: then nothing is saved.
+            double firstValue, secondValue;
+            if (!double.TryParse(firstValueTextBox.Text, out firstValue) || !double.TryParse(secondValueTextBox.Text, out secondValue))
+                return;
             AlfaDirectGateway.GetInstance().SetSetting("", startDatePicker.Value.ToString());
-            // double.Parse throws on an empty box or on input like "-" or "1-2", which the key
-            // filter still lets through.
-            AlfaDirectGateway.GetInstance().SetSetting("", double.Parse(firstValueTextBox.Text));
-            AlfaDirectGateway.GetInstance().SetSetting("", double.Parse(secondValueTextBox.Text));
+            AlfaDirectGateway.GetInstance().SetSetting("", firstValue);
+            AlfaDirectGateway.GetInstance().SetSetting("", secondValue);
         }
 
         private void defaultsButton_Click(object sender, EventArgs e)
