@@ -39,8 +39,9 @@ namespace MileVio.ADStaticData
                     str = sr.ReadToEnd();
                 }
             }
-            // Any '{' or '}' already inside the symbol text would be turned into angle brackets on
-            // the way back and break the XML.
+            // A '{' or '}' already in the text is written as an XML character reference first, so
+            // only the markup's brackets become braces and the XML reader gives the brace back.
+            str = str.Replace("{", "&#123;").Replace("}", "&#125;");
             str = str.Replace('<', '{');
             str = str.Replace('>', '}');
 
