@@ -22,6 +22,7 @@ namespace ADStaticData.Tests
         [InlineData(BarScale.Minute, 1, "1", 8)]
         [InlineData(BarScale.Minute, 5, "5", 2)]
         [InlineData(BarScale.Minute, 15, "15", 1)]
+        [InlineData(BarScale.Minute, 2, "2", 8)]
         [InlineData(BarScale.Daily, 0, "day", 1)]
         public void Update_FetchesContiguousWindowsSizedByTheScale(BarScale scale, int interval, string period, int windows)
         {

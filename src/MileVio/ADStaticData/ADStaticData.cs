@@ -402,6 +402,8 @@ namespace MileVio.ADStaticData
                 }
                 foreach (ManualResetEvent doneEvent in doneEvents)
                     doneEvent.WaitOne();
+                foreach (ManualResetEvent doneEvent in doneEvents)
+                    doneEvent.Close();
 
             }
             dataUpdateMsg.ReportUpdateProgress(100);
@@ -572,94 +574,104 @@ namespace MileVio.ADStaticData
         {
             DataUpdateState um = (DataUpdateState)updateManager;
 
-            WealthLab.BarDataStore bds = _barDataStore;
-            string symbol = um.GetSymbol();
-
-            bool barsInDataStore = bds.ContainsSymbol(symbol, um.GetScale().Scale, um.GetScale().BarInterval);
-
-            // The BarDataStore requres that the WealthLab.Bars object has its DataScale property set.
-
-            WealthLab.Bars barsReturned = new WealthLab.Bars(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
-
-            DateTime lastUpdated;
-
-            if (barsInDataStore)
+            try
             {
-                _barDataStore.LoadBarsObject(barsReturned);
-                lastUpdated = _barDataStore.SymbolLastUpdated(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
-            }
-            else
-            {
-                lastUpdated = DateTime.Parse(AlfaDirectGateway.GetInstance().GetProviderSetting("StartDate", new DateTime(1970, 1, 1).ToString()));
-            }
+                WealthLab.BarDataStore bds = _barDataStore;
+                string symbol = um.GetSymbol();
 
-            DateTime now = DateTime.Now;
+                bool barsInDataStore = bds.ContainsSymbol(symbol, um.GetScale().Scale, um.GetScale().BarInterval);
 
-            List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, um.GetScale());
-            SymbolKey staticDataSymbol = GetStaticDataSymbol(um.GetSymbol());
+                // The BarDataStore requres that the WealthLab.Bars object has its DataScale property set.
 
-            bool ok = true;
+                WealthLab.Bars barsReturned = new WealthLab.Bars(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
 
-            um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Starting update of {0}; Existing bars: {1}", symbol, barsReturned.Count));
+                DateTime lastUpdated;
 
-            foreach (StartEndDates startEndDates in startEndDatesList)
-            {
-
-                if (_updateCanceled)
+                if (barsInDataStore)
                 {
-                    um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update of {0} was cancelled.", symbol));
-                    break;
+                    _barDataStore.LoadBarsObject(barsReturned);
+                    lastUpdated = _barDataStore.SymbolLastUpdated(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
                 }
-                GetHistoryResult getHistoryResult = new GetHistoryResult();
-                WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSymbol, um.GetScale(), startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
-                switch (getHistoryResult.GetHistoryState)
+                else
                 {
-                    case GetHistoryState.Success:
+                    lastUpdated = DateTime.Parse(AlfaDirectGateway.GetInstance().GetProviderSetting("StartDate", new DateTime(1970, 1, 1).ToString()));
+                }
 
-                        int outOfOrderBarIndex = 0;
-                        barsReturned.AppendWithCorrections(newBars, out outOfOrderBarIndex);
+                DateTime now = DateTime.Now;
 
-                        // Pool threads change this counter and the cancel flag without a lock.
-                        _symbolsCounter++;
-                        // Integer division happens before the float conversion, so progress moves
-                        // in whole percent: 7 of 20 windows gives 35. The counter counts date
-                        // windows, not symbols, so it matches the total from GetUpdateWorkload.
-                        float progress = (_symbolsCounter * 100) / _symbolsTotal;
-                        um.GetUpdateMessage().ReportUpdateProgress((int)progress);
-                        ok = true;
+                List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, um.GetScale());
+                SymbolKey staticDataSymbol = GetStaticDataSymbol(um.GetSymbol());
+
+                bool ok = true;
+
+                um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Starting update of {0}; Existing bars: {1}", symbol, barsReturned.Count));
+
+                foreach (StartEndDates startEndDates in startEndDatesList)
+                {
+
+                    if (_updateCanceled)
+                    {
+                        um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update of {0} was cancelled.", symbol));
                         break;
-                    case GetHistoryState.TimeOut:
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} update timed out.  Try update again in a few minutes.  {1}", symbol, getHistoryResult.Message));
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                        ok = false;
-                        break;
-                    case GetHistoryState.Error:
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", symbol, getHistoryResult.Message));
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                        ok = false;
+                    }
+                    GetHistoryResult getHistoryResult = new GetHistoryResult();
+                    WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSymbol, um.GetScale(), startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
+                    switch (getHistoryResult.GetHistoryState)
+                    {
+                        case GetHistoryState.Success:
+
+                            int outOfOrderBarIndex = 0;
+                            barsReturned.AppendWithCorrections(newBars, out outOfOrderBarIndex);
+
+                            // Pool threads share this counter, so it is raised atomically.
+                            Interlocked.Increment(ref _symbolsCounter);
+                            // Integer division happens before the float conversion, so progress moves
+                            // in whole percent: 7 of 20 windows gives 35. The counter counts date
+                            // windows, not symbols, so it matches the total from GetUpdateWorkload.
+                            float progress = (_symbolsCounter * 100) / _symbolsTotal;
+                            um.GetUpdateMessage().ReportUpdateProgress((int)progress);
+                            ok = true;
+                            break;
+                        case GetHistoryState.TimeOut:
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} update timed out.  Try update again in a few minutes.  {1}", symbol, getHistoryResult.Message));
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            ok = false;
+                            break;
+                        case GetHistoryState.Error:
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", symbol, getHistoryResult.Message));
+                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            ok = false;
+                            break;
+                    }
+                    if (!ok)
                         break;
                 }
-                if (!ok)
-                    break;
-            }
 
-            // Bars fetched before a timeout, error or cancel are still saved. Later runs then
-            // start from the updated last-updated date.
-            lock (_secureBarStore)
-            {
-                _barDataStore.SaveBarsObject(barsReturned);
+                // Bars fetched before a timeout, error or cancel are still saved. Later runs then
+                // start from the updated last-updated date.
+                lock (_secureBarStore)
+                {
+                    _barDataStore.SaveBarsObject(barsReturned);
+                }
+                if (ok && !_updateCanceled)
+                {
+                    um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update complete for {0}; {1} bars retrieved.", symbol, barsReturned.Count));
+                }
             }
-            if (ok && !_updateCanceled)
+            catch (Exception e)
             {
-                um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update complete for {0}; {1} bars retrieved.", symbol, barsReturned.Count));
+                // A worker that throws reports it as a retrieval error, as the terminal's errors
+                // are reported, so the process and the other symbols go on.
+                um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", um.GetSymbol(), e.Message));
             }
-
-            // This runs whether the update succeeded, failed or was cancelled, so the wait in
-            // UpdateDataSource always ends as long as the worker does not throw before reaching
-            // this line.
-            um.GetState().Set();    // tell host that thread is complete.
+            finally
+            {
+                // This runs whether the update succeeded, failed, was cancelled or threw, so the
+                // wait in UpdateDataSource always ends.
+                um.GetState().Set();    // tell host that thread is complete.
+            }
         }
 
         /// <summary>
@@ -684,7 +696,7 @@ namespace MileVio.ADStaticData
                 if (_barDataStore.ContainsSymbol(symbol, ds.Scale, ds.BarInterval))
                     lastUpdated = _barDataStore.SymbolLastUpdated(symbol, ds.Scale, ds.BarInterval);
                 else
-                    lastUpdated = new DateTime(1970, 1, 1);
+                    lastUpdated = DateTime.Parse(AlfaDirectGateway.GetInstance().GetProviderSetting("StartDate", new DateTime(1970, 1, 1).ToString()));
 
                 List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, ds.BarDataScale);
 
@@ -735,7 +747,10 @@ namespace MileVio.ADStaticData
                     case WealthLab.BarScale.Intraday:
                         switch (bds.BarInterval)
                         {
+                            // An interval not listed below gets the 1-minute windows, the
+                            // shortest, so it too has at least one window.
                             case 1:
+                            default:
                                 if (firstPass)
                                 {
                                     startEndDates.startDate = lastUpdated;
@@ -840,6 +855,8 @@ namespace MileVio.ADStaticData
                     case WealthLab.BarScale.Weekly:
                     case WealthLab.BarScale.Monthly:
                     case WealthLab.BarScale.Annual:
+                    // A scale not listed gets the same single window.
+                    default:
                         // Non-intraday scales always get one window. Its startDate stays at
                         // DateTime.MinValue, so the full history is requested up to tomorrow.
                         startEndDates.endDate = now.AddDays(1);
