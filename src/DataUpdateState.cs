@@ -20,7 +20,7 @@ internal sealed class DataUpdateState
     public void SetState(BarDataScale scale) { _scale = scale; }
     public void SetState(IDataUpdateMessage updateMessage) { _updateMessage = updateMessage; }
 
-    public ManualResetEvent GetState() { return _event; }
+    public ManualResetEvent GetDoneEvent() { return _event; }
     public String GetSymbol() { return _symbol; }
     public BarDataScale GetScale() { return _scale; }
     public IDataUpdateMessage GetUpdateMessage() { return _updateMessage; }

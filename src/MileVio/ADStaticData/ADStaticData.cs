@@ -391,13 +391,13 @@ namespace MileVio.ADStaticData
                 {
                     doneEvents[i] = new ManualResetEvent(false);
 
-                    DataUpdateState ucUpdateManager = new DataUpdateState();
-                    ucUpdateManager.SetState(doneEvents[i]);
-                    ucUpdateManager.SetState(symbol);
-                    ucUpdateManager.SetState(ds.BarDataScale);
-                    ucUpdateManager.SetState(dataUpdateMsg);
+                    DataUpdateState updateState = new DataUpdateState();
+                    updateState.SetState(doneEvents[i]);
+                    updateState.SetState(symbol);
+                    updateState.SetState(ds.BarDataScale);
+                    updateState.SetState(dataUpdateMsg);
 
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(UpdateThreaded), ucUpdateManager);
+                    ThreadPool.QueueUserWorkItem(new WaitCallback(UpdateThreaded), updateState);
                     i++;
                 }
                 foreach (ManualResetEvent doneEvent in doneEvents)
@@ -569,28 +569,27 @@ namespace MileVio.ADStaticData
         /// <summary>
         /// This private method is queued by the ThreadPool to update the symbols needing an update.
         /// </summary>
-        /// <param name="updateManager"></param>
-        void UpdateThreaded(Object updateManager)
+        /// <param name="state"></param>
+        void UpdateThreaded(Object state)
         {
-            DataUpdateState um = (DataUpdateState)updateManager;
+            DataUpdateState updateState = (DataUpdateState)state;
 
             try
             {
-                WealthLab.BarDataStore bds = _barDataStore;
-                string symbol = um.GetSymbol();
+                string symbol = updateState.GetSymbol();
 
-                bool barsInDataStore = bds.ContainsSymbol(symbol, um.GetScale().Scale, um.GetScale().BarInterval);
+                bool barsInDataStore = _barDataStore.ContainsSymbol(symbol, updateState.GetScale().Scale, updateState.GetScale().BarInterval);
 
                 // The BarDataStore requres that the WealthLab.Bars object has its DataScale property set.
 
-                WealthLab.Bars barsReturned = new WealthLab.Bars(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
+                WealthLab.Bars barsReturned = new WealthLab.Bars(updateState.GetSymbol(), updateState.GetScale().Scale, updateState.GetScale().BarInterval);
 
                 DateTime lastUpdated;
 
                 if (barsInDataStore)
                 {
                     _barDataStore.LoadBarsObject(barsReturned);
-                    lastUpdated = _barDataStore.SymbolLastUpdated(um.GetSymbol(), um.GetScale().Scale, um.GetScale().BarInterval);
+                    lastUpdated = _barDataStore.SymbolLastUpdated(updateState.GetSymbol(), updateState.GetScale().Scale, updateState.GetScale().BarInterval);
                 }
                 else
                 {
@@ -599,23 +598,23 @@ namespace MileVio.ADStaticData
 
                 DateTime now = DateTime.Now;
 
-                List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, um.GetScale());
-                SymbolKey staticDataSymbol = GetStaticDataSymbol(um.GetSymbol());
+                List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, updateState.GetScale());
+                SymbolKey staticDataSymbol = GetStaticDataSymbol(updateState.GetSymbol());
 
                 bool ok = true;
 
-                um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Starting update of {0}; Existing bars: {1}", symbol, barsReturned.Count));
+                updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("Starting update of {0}; Existing bars: {1}", symbol, barsReturned.Count));
 
                 foreach (StartEndDates startEndDates in startEndDatesList)
                 {
 
                     if (_updateCanceled)
                     {
-                        um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update of {0} was cancelled.", symbol));
+                        updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update of {0} was cancelled.", symbol));
                         break;
                     }
                     GetHistoryResult getHistoryResult = new GetHistoryResult();
-                    WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSymbol, um.GetScale(), startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
+                    WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSymbol, updateState.GetScale(), startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
                     switch (getHistoryResult.GetHistoryState)
                     {
                         case GetHistoryState.Success:
@@ -629,19 +628,19 @@ namespace MileVio.ADStaticData
                             // in whole percent: 7 of 20 windows gives 35. The counter counts date
                             // windows, not symbols, so it matches the total from GetUpdateWorkload.
                             float progress = (_symbolsCounter * 100) / _symbolsTotal;
-                            um.GetUpdateMessage().ReportUpdateProgress((int)progress);
+                            updateState.GetUpdateMessage().ReportUpdateProgress((int)progress);
                             ok = true;
                             break;
                         case GetHistoryState.TimeOut:
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} update timed out.  Try update again in a few minutes.  {1}", symbol, getHistoryResult.Message));
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} update timed out.  Try update again in a few minutes.  {1}", symbol, getHistoryResult.Message));
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
                             ok = false;
                             break;
                         case GetHistoryState.Error:
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", symbol, getHistoryResult.Message));
-                            um.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", symbol, getHistoryResult.Message));
+                            updateState.GetUpdateMessage().DisplayUpdateMessage(string.Empty);
                             ok = false;
                             break;
                     }
@@ -657,20 +656,20 @@ namespace MileVio.ADStaticData
                 }
                 if (ok && !_updateCanceled)
                 {
-                    um.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update complete for {0}; {1} bars retrieved.", symbol, barsReturned.Count));
+                    updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("Update complete for {0}; {1} bars retrieved.", symbol, barsReturned.Count));
                 }
             }
             catch (Exception e)
             {
                 // A worker that throws reports it as a retrieval error, as the terminal's errors
                 // are reported, so the process and the other symbols go on.
-                um.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", um.GetSymbol(), e.Message));
+                updateState.GetUpdateMessage().DisplayUpdateMessage(string.Format("{0} generated a data retrieval error: {1}.", updateState.GetSymbol(), e.Message));
             }
             finally
             {
                 // This runs whether the update succeeded, failed, was cancelled or threw, so the
                 // wait in UpdateDataSource always ends.
-                um.GetState().Set();    // tell host that thread is complete.
+                updateState.GetDoneEvent().Set();    // tell host that thread is complete.
             }
         }
 
