@@ -17,8 +17,8 @@ namespace MileVio.ADStaticData
         private static readonly ILog Log = LogManager.GetLogger(typeof(ADStaticData));
         private WealthLab.BarDataStore _barDataStore;
         private DSSymbols _dsSymbols;
-        private int _symbolsCounter;
-        private int _symbolsTotal;  
+        private int _windowsCounter;
+        private int _windowsTotal;
         /// <summary>
         /// Set by CancelUpdate, reset at the start of each update, and read by the worker threads.
         /// </summary>
@@ -360,11 +360,11 @@ namespace MileVio.ADStaticData
                 symbolsUpToDate.Count.ToString() +
                 ". Symbols needing update: " + symbolsNeedingUpdate.Count.ToString());
 
-            _symbolsCounter = 0;
+            _windowsCounter = 0;
 
             // The total is the number of date windows across all symbols needing update, so the
             // progress bar moves once for each GetHistory call.
-            _symbolsTotal = GetUpdateWorkload(symbolsNeedingUpdate, ds);
+            _windowsTotal = GetUpdateWorkload(symbolsNeedingUpdate, ds);
 
             if (symbolsUpToDate.Count > 0)
             {
@@ -623,12 +623,10 @@ namespace MileVio.ADStaticData
                             barsReturned.AppendWithCorrections(newBars, out outOfOrderBarIndex);
 
                             // Pool threads share this counter, so it is raised atomically.
-                            Interlocked.Increment(ref _symbolsCounter);
-                            // Integer division happens before the float conversion, so progress moves
-                            // in whole percent: 7 of 20 windows gives 35. The counter counts date
-                            // windows, not symbols, so it matches the total from GetUpdateWorkload.
-                            float progress = (_symbolsCounter * 100) / _symbolsTotal;
-                            updateState.GetUpdateMessage().ReportUpdateProgress((int)progress);
+                            Interlocked.Increment(ref _windowsCounter);
+                            // Integer division, so progress moves in whole percent: 7 of 20 windows
+                            // gives 35. The total from GetUpdateWorkload counts date windows too.
+                            updateState.GetUpdateMessage().ReportUpdateProgress(_windowsCounter * 100 / _windowsTotal);
                             ok = true;
                             break;
                         case GetHistoryState.TimeOut:
@@ -686,7 +684,7 @@ namespace MileVio.ADStaticData
         /// </summary>
         private int GetUpdateWorkload(List<string> symbols, WealthLab.DataSource ds)
         {
-            int symbolCount = 0;
+            int windowCount = 0;
             foreach (string symbol in symbols)
             {
                 DateTime lastUpdated;
@@ -699,9 +697,9 @@ namespace MileVio.ADStaticData
 
                 List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, ds.BarDataScale);
 
-                symbolCount += startEndDatesList.Count;
+                windowCount += startEndDatesList.Count;
             }
-            return symbolCount;
+            return windowCount;
         }
 
         /// <summary>
