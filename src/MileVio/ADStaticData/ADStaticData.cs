@@ -65,9 +65,9 @@ namespace MileVio.ADStaticData
                 DelimitedList proxy = new DelimitedList(dsSettings.GetSymbols());
                 symbols.AddRange(proxy.items);
             }
-            catch (Exception eTimeout)
+            catch (Exception e)
             {
-                Log.Debug("The symbol list could not be retrieved. Please check your internet connection and retry. Error message:\r\n" + eTimeout.Message);
+                Log.Debug("The symbol list could not be retrieved. Please check your internet connection and retry. Error message:\r\n" + e.Message);
             }
         }
 
@@ -181,9 +181,7 @@ namespace MileVio.ADStaticData
                 // replaced with the one below.
                 mi = MarketManager.GetMarketInfo(symbol, marketName, "FutureTickerSymbol");
 
-                marketName = "Central European time zone";
-
-                mi.TimeZoneName = marketName;
+                mi.TimeZoneName = "Central European time zone";
             }
             catch
             {
@@ -208,7 +206,6 @@ namespace MileVio.ADStaticData
 
         private bool IsUpdateRequired(WealthLab.DataSource ds, string symbol)
         {
-            bool updateNeeded = false;
             WealthLab.MarketHours marketHours = new WealthLab.MarketHours();
             marketHours.Market = GetMarketInfo(symbol);
 
@@ -239,10 +236,10 @@ namespace MileVio.ADStaticData
                 if (marketHours.IsMarketOpenNow || lastUpdated < marketHours.LastTradingSessionEndedNative)
                     return true;
                 else
-                    return updateNeeded;
+                    return false;
             }
 
-            return updateNeeded;
+            return false;
 
         }
 
@@ -537,12 +534,12 @@ namespace MileVio.ADStaticData
                     WealthLab.Bars barsReturned = new WealthLab.Bars(symbol, scale, barInterval);
 
                     List<StartEndDates> startEndDatesList = GetStartEndDates(lastUpdated, now, bds);
-                    SymbolKey staticDataSybol = GetStaticDataSymbol(symbol);
+                    SymbolKey staticDataSymbol = GetStaticDataSymbol(symbol);
 
                     foreach (StartEndDates startEndDates in startEndDatesList)
                     {
                         GetHistoryResult getHistoryResult = new GetHistoryResult();
-                        WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSybol, bds, startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
+                        WealthLab.Bars newBars = AlfaDirectGateway.GetInstance().GetHistory(staticDataSymbol, bds, startEndDates.startDate, startEndDates.endDate, false, ref getHistoryResult);
                         if (getHistoryResult.GetHistoryState == GetHistoryState.Success)
                         {
                             int outOfOrderBarIndex = 0;
@@ -751,7 +748,7 @@ namespace MileVio.ADStaticData
                                 if (firstPass)
                                 {
                                     startEndDates.startDate = lastUpdated;
-                                    startEndDates.endDate = lastUpdated.AddDays((double)7);
+                                    startEndDates.endDate = lastUpdated.AddDays(7);
                                     startEndDatesList.Add(startEndDates);
                                     firstPass = false;
                                 }
@@ -761,8 +758,8 @@ namespace MileVio.ADStaticData
                                     // Always builds from the entry just before it
                                     // (addedValuesIndex - 1), not from the first window, so the
                                     // step adds up one window at a time.
-                                    startEndDates.startDate = startEndDatesList[addedValuesIndex - 1].startDate.AddDays((double)7);
-                                    startEndDates.endDate = startEndDatesList[addedValuesIndex - 1].endDate.AddDays((double)7);
+                                    startEndDates.startDate = startEndDatesList[addedValuesIndex - 1].startDate.AddDays(7);
+                                    startEndDates.endDate = startEndDatesList[addedValuesIndex - 1].endDate.AddDays(7);
                                     startEndDatesList.Add(startEndDates);
                                 }
                                 break;
