@@ -36,7 +36,7 @@ namespace ADStaticData.Tests
                 ListBox search = Wizard.Control<ListBox>(page, "SearchSymbolsList");
                 search.ClearSelected();
                 search.SetSelected(1, true);
-                Wizard.Control<Button>(page, "AddMarketSymbolsButton").PerformClick();
+                Wizard.Control<Button>(page, "AddSelectedSymbolsButton").PerformClick();
                 Wizard.Control<ComboBox>(page, "BarScaleComboBox").SelectedIndex = 1;
 
                 Assert.Null(provider.WizardNextPage(page));

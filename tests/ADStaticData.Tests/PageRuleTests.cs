@@ -23,17 +23,17 @@ namespace ADStaticData.Tests
             using (Wizard.Show(page))
             {
                 ListBox search = Wizard.Control<ListBox>(page, "SearchSymbolsList");
-                ListBox selected = Wizard.Control<ListBox>(page, "AllSymbolsList");
+                ListBox selected = Wizard.Control<ListBox>(page, "SelectedSymbolsList");
                 Assert.Equal(new[] { "FXRL (FinEx Russia)", "GAZP (Gazprom)", "SBER (Sberbank)" }, Shown(search));
 
                 Wizard.Control<CheckBox>(page, "EtfCheckBox").Checked = false;
-                Wizard.Control<Button>(page, "AddSearchSymbolsButton").PerformClick();
+                Wizard.Control<Button>(page, "AddAllSymbolsButton").PerformClick();
                 Assert.Empty(Shown(search));
                 Assert.Equal(new[] { "MICEX|GAZP", "MICEX|SBER" }, Shown(selected));
 
                 selected.ClearSelected();
                 selected.SetSelected(1, true);
-                Wizard.Control<Button>(page, "AddSelectedSymbolsButton").PerformClick();
+                Wizard.Control<Button>(page, "RemoveSelectedSymbolsButton").PerformClick();
                 Assert.Equal(new[] { "SBER (Sberbank)" }, Shown(search));
                 Assert.Equal(new[] { "MICEX|GAZP" }, Shown(selected));
 
@@ -43,7 +43,7 @@ namespace ADStaticData.Tests
                 Wizard.Control<CheckBox>(page, "ContractCheckBox").Checked = false;
                 Assert.Empty(Shown(search));
 
-                Wizard.Control<Button>(page, "AddAllSymbolsButton").PerformClick();
+                Wizard.Control<Button>(page, "RemoveAllSymbolsButton").PerformClick();
                 Assert.Empty(Shown(selected));
                 Assert.Empty(Shown(search));
 

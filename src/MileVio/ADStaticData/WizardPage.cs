@@ -24,12 +24,12 @@ namespace MileVio.ADStaticData
         private System.Windows.Forms.CheckBox EquityCheckBox;
         private System.Windows.Forms.CheckBox EtfCheckBox;
         private System.Windows.Forms.CheckBox ContractCheckBox;
-        private System.Windows.Forms.ListBox AllSymbolsList;
+        private System.Windows.Forms.ListBox SelectedSymbolsList;
         private System.Windows.Forms.ListBox SearchSymbolsList;
-        private System.Windows.Forms.Button AddAllSymbolsButton;
+        private System.Windows.Forms.Button RemoveAllSymbolsButton;
+        private System.Windows.Forms.Button RemoveSelectedSymbolsButton;
         private System.Windows.Forms.Button AddSelectedSymbolsButton;
-        private System.Windows.Forms.Button AddMarketSymbolsButton;
-        private System.Windows.Forms.Button AddSearchSymbolsButton;
+        private System.Windows.Forms.Button AddAllSymbolsButton;
         private System.Windows.Forms.GroupBox SearchGroup;
         private System.Windows.Forms.GroupBox SelectedGroup;
         private System.Windows.Forms.BindingSource MarketNamesBindingSource;
@@ -100,9 +100,9 @@ namespace MileVio.ADStaticData
 
             SelectedSymbolsBindingSource.DataSource = selectedSymbols;
 
-            AllSymbolsList.DataSource = SelectedSymbolsBindingSource;
+            SelectedSymbolsList.DataSource = SelectedSymbolsBindingSource;
 
-            AllSymbolsList.DisplayMember = ADStaticDataNames.TextFullSymbolMarketName;
+            SelectedSymbolsList.DisplayMember = ADStaticDataNames.TextFullSymbolMarketName;
         }
 
         /// <summary>
@@ -133,11 +133,11 @@ namespace MileVio.ADStaticData
             this.EtfCheckBox = new System.Windows.Forms.CheckBox();
             this.ContractCheckBox = new System.Windows.Forms.CheckBox();
             this.SearchSymbolsList = new System.Windows.Forms.ListBox();
-            this.AllSymbolsList = new System.Windows.Forms.ListBox();
-            this.AddAllSymbolsButton = new System.Windows.Forms.Button();
+            this.SelectedSymbolsList = new System.Windows.Forms.ListBox();
+            this.RemoveAllSymbolsButton = new System.Windows.Forms.Button();
+            this.RemoveSelectedSymbolsButton = new System.Windows.Forms.Button();
             this.AddSelectedSymbolsButton = new System.Windows.Forms.Button();
-            this.AddMarketSymbolsButton = new System.Windows.Forms.Button();
-            this.AddSearchSymbolsButton = new System.Windows.Forms.Button();
+            this.AddAllSymbolsButton = new System.Windows.Forms.Button();
             this.SearchGroup = new System.Windows.Forms.GroupBox();
             this.MinuteBarComboBox = new System.Windows.Forms.ComboBox();
             this.SelectedGroup = new System.Windows.Forms.GroupBox();
@@ -194,7 +194,7 @@ namespace MileVio.ADStaticData
             this.EquityCheckBox.Size = new System.Drawing.Size(111, 20);
             this.EquityCheckBox.TabIndex = 2;
             this.EquityCheckBox.Text = "Equities";
-            this.EquityCheckBox.CheckedChanged += new System.EventHandler(this.CheckBoxChanged);
+            this.EquityCheckBox.CheckedChanged += new System.EventHandler(this.EquityCheckBox_CheckedChanged);
             // 
             // EtfCheckBox
             // 
@@ -227,50 +227,50 @@ namespace MileVio.ADStaticData
             this.SearchSymbolsList.Size = new System.Drawing.Size(230, 251);
             this.SearchSymbolsList.TabIndex = 5;
             // 
-            // AllSymbolsList
+            // SelectedSymbolsList
             // 
-            this.AllSymbolsList.HorizontalScrollbar = true;
-            this.AllSymbolsList.Location = new System.Drawing.Point(303, 16);
-            this.AllSymbolsList.Name = "AllSymbolsList";
-            this.AllSymbolsList.SelectionMode = System.Windows.Forms.SelectionMode.MultiExtended;
-            this.AllSymbolsList.Size = new System.Drawing.Size(230, 251);
-            this.AllSymbolsList.TabIndex = 10;
+            this.SelectedSymbolsList.HorizontalScrollbar = true;
+            this.SelectedSymbolsList.Location = new System.Drawing.Point(303, 16);
+            this.SelectedSymbolsList.Name = "SelectedSymbolsList";
+            this.SelectedSymbolsList.SelectionMode = System.Windows.Forms.SelectionMode.MultiExtended;
+            this.SelectedSymbolsList.Size = new System.Drawing.Size(230, 251);
+            this.SelectedSymbolsList.TabIndex = 10;
             // 
-            // AddAllSymbolsButton
+            // RemoveAllSymbolsButton
             // 
-            this.AddAllSymbolsButton.Location = new System.Drawing.Point(247, 48);
-            this.AddAllSymbolsButton.Name = "AddAllSymbolsButton";
-            this.AddAllSymbolsButton.Size = new System.Drawing.Size(49, 37);
-            this.AddAllSymbolsButton.TabIndex = 6;
-            this.AddAllSymbolsButton.Text = "<<";
-            this.AddAllSymbolsButton.Click += new System.EventHandler(this.RemoveAllSymbols_Click);
+            this.RemoveAllSymbolsButton.Location = new System.Drawing.Point(247, 48);
+            this.RemoveAllSymbolsButton.Name = "RemoveAllSymbolsButton";
+            this.RemoveAllSymbolsButton.Size = new System.Drawing.Size(49, 37);
+            this.RemoveAllSymbolsButton.TabIndex = 6;
+            this.RemoveAllSymbolsButton.Text = "<<";
+            this.RemoveAllSymbolsButton.Click += new System.EventHandler(this.RemoveAllSymbolsButton_Click);
+            // 
+            // RemoveSelectedSymbolsButton
+            // 
+            this.RemoveSelectedSymbolsButton.Location = new System.Drawing.Point(247, 91);
+            this.RemoveSelectedSymbolsButton.Name = "RemoveSelectedSymbolsButton";
+            this.RemoveSelectedSymbolsButton.Size = new System.Drawing.Size(49, 37);
+            this.RemoveSelectedSymbolsButton.TabIndex = 7;
+            this.RemoveSelectedSymbolsButton.Text = "<";
+            this.RemoveSelectedSymbolsButton.Click += new System.EventHandler(this.RemoveSelectedSymbolsButton_Click);
             // 
             // AddSelectedSymbolsButton
             // 
-            this.AddSelectedSymbolsButton.Location = new System.Drawing.Point(247, 91);
+            this.AddSelectedSymbolsButton.Location = new System.Drawing.Point(247, 158);
             this.AddSelectedSymbolsButton.Name = "AddSelectedSymbolsButton";
             this.AddSelectedSymbolsButton.Size = new System.Drawing.Size(49, 37);
-            this.AddSelectedSymbolsButton.TabIndex = 7;
-            this.AddSelectedSymbolsButton.Text = "<";
-            this.AddSelectedSymbolsButton.Click += new System.EventHandler(this.RemoveSelectSymbols_Click);
+            this.AddSelectedSymbolsButton.TabIndex = 8;
+            this.AddSelectedSymbolsButton.Text = ">";
+            this.AddSelectedSymbolsButton.Click += new System.EventHandler(this.AddSelectedSymbolsButton_Click);
             // 
-            // AddMarketSymbolsButton
+            // AddAllSymbolsButton
             // 
-            this.AddMarketSymbolsButton.Location = new System.Drawing.Point(247, 158);
-            this.AddMarketSymbolsButton.Name = "AddMarketSymbolsButton";
-            this.AddMarketSymbolsButton.Size = new System.Drawing.Size(49, 37);
-            this.AddMarketSymbolsButton.TabIndex = 8;
-            this.AddMarketSymbolsButton.Text = ">";
-            this.AddMarketSymbolsButton.Click += new System.EventHandler(this.AddSelectMarketButton_Click);
-            // 
-            // AddSearchSymbolsButton
-            // 
-            this.AddSearchSymbolsButton.Location = new System.Drawing.Point(247, 201);
-            this.AddSearchSymbolsButton.Name = "AddSearchSymbolsButton";
-            this.AddSearchSymbolsButton.Size = new System.Drawing.Size(49, 37);
-            this.AddSearchSymbolsButton.TabIndex = 9;
-            this.AddSearchSymbolsButton.Text = ">>";
-            this.AddSearchSymbolsButton.Click += new System.EventHandler(this.AddSearchSymbolsButton_Click);
+            this.AddAllSymbolsButton.Location = new System.Drawing.Point(247, 201);
+            this.AddAllSymbolsButton.Name = "AddAllSymbolsButton";
+            this.AddAllSymbolsButton.Size = new System.Drawing.Size(49, 37);
+            this.AddAllSymbolsButton.TabIndex = 9;
+            this.AddAllSymbolsButton.Text = ">>";
+            this.AddAllSymbolsButton.Click += new System.EventHandler(this.AddAllSymbolsButton_Click);
             // 
             // SearchGroup
             // 
@@ -300,11 +300,11 @@ namespace MileVio.ADStaticData
             // SelectedGroup
             // 
             this.SelectedGroup.Controls.Add(this.SearchSymbolsList);
+            this.SelectedGroup.Controls.Add(this.RemoveAllSymbolsButton);
+            this.SelectedGroup.Controls.Add(this.SelectedSymbolsList);
             this.SelectedGroup.Controls.Add(this.AddAllSymbolsButton);
-            this.SelectedGroup.Controls.Add(this.AllSymbolsList);
-            this.SelectedGroup.Controls.Add(this.AddSearchSymbolsButton);
-            this.SelectedGroup.Controls.Add(this.AddMarketSymbolsButton);
             this.SelectedGroup.Controls.Add(this.AddSelectedSymbolsButton);
+            this.SelectedGroup.Controls.Add(this.RemoveSelectedSymbolsButton);
             this.SelectedGroup.Location = new System.Drawing.Point(4, 84);
             this.SelectedGroup.Name = "SelectedGroup";
             this.SelectedGroup.Size = new System.Drawing.Size(543, 273);
@@ -333,7 +333,7 @@ namespace MileVio.ADStaticData
         /// <summary>
         /// Moves the highlighted symbols from the search list into the selection.
         /// </summary>
-        private void AddSelectMarketButton_Click(object sender, EventArgs e)
+        private void AddSelectedSymbolsButton_Click(object sender, EventArgs e)
         {
             foreach (object item in SearchSymbolsList.SelectedItems)
             {
@@ -351,7 +351,7 @@ namespace MileVio.ADStaticData
         /// <summary>
         /// Moves every symbol of the current search into the selection, whatever is highlighted.
         /// </summary>
-        private void AddSearchSymbolsButton_Click(object sender, EventArgs e)
+        private void AddAllSymbolsButton_Click(object sender, EventArgs e)
         {
             selectedSymbols.AddRange(searchSymbols);
 
@@ -366,9 +366,9 @@ namespace MileVio.ADStaticData
         /// Takes the highlighted symbols out of the selection; only those from the market now shown
         /// go back to the search list, the rest simply leave the selection.
         /// </summary>
-        private void RemoveSelectSymbols_Click(object sender, EventArgs e)
+        private void RemoveSelectedSymbolsButton_Click(object sender, EventArgs e)
         {
-            foreach (object item in AllSymbolsList.SelectedItems)
+            foreach (object item in SelectedSymbolsList.SelectedItems)
             {
                 ISymbolName symbol = (ISymbolName)item;
                 // SelectedItem is cast without a null check, so this needs a market to be
@@ -383,7 +383,7 @@ namespace MileVio.ADStaticData
                         searchSymbols.Add(symbol);
                 }
 
-                selectedSymbols.Remove((ISymbolName)item);
+                selectedSymbols.Remove(symbol);
             }
 
             // Re-sort so returned symbols take their place in name order.
@@ -401,7 +401,7 @@ namespace MileVio.ADStaticData
         /// Empties the whole selection; only symbols of the market now shown reappear in the search
         /// list.
         /// </summary>
-        private void RemoveAllSymbols_Click(object sender, EventArgs e)
+        private void RemoveAllSymbolsButton_Click(object sender, EventArgs e)
         {
             foreach (ISymbolName symbol in selectedSymbols)
             {
@@ -437,7 +437,7 @@ namespace MileVio.ADStaticData
         /// The equity filter changes which markets exist, so the market list is rebuilt before the
         /// search is run again.
         /// </summary>
-        private void CheckBoxChanged(object sender, EventArgs e)
+        private void EquityCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             marketNames.Clear();
 
