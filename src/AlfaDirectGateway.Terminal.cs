@@ -20,12 +20,12 @@ sealed internal partial class AlfaDirectGateway
     #endregion Settings Members
     //---------------------------------------------------->>
 
-    #region Sigletone
+    #region Singleton
     public static AlfaDirectGateway GetInstance()
     {
         return _instance;
     }
-    #endregion Sigletone
+    #endregion Singleton
     //---------------------------------------------------->>
 
     #region Connection

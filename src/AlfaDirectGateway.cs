@@ -22,11 +22,11 @@ sealed internal partial class AlfaDirectGateway
     //---------------------------------------------------->>
     // Explicit static constructor to tell C# compiler
     // not to mark type as beforefieldinit
-    #region Sigletone
+    #region Singleton
     static AlfaDirectGateway()
     {
     }
-    #endregion Sigletone
+    #endregion Singleton
     //---------------------------------------------------->>
     #region c-tor
     private AlfaDirectGateway()
